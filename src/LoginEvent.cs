@@ -1,0 +1,5 @@
+/// <summary>
+/// Holds nothing.
+/// </summary>
+public class LoginEvent {
+}
