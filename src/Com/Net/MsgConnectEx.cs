@@ -1,4 +1,3 @@
-using SDK;
 using UnityEngine;
 namespace Com.Net
 {

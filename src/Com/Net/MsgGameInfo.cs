@@ -1,5 +1,4 @@
 using System.IO;
-using SDK;
 namespace Com.Net
 {
     class MsgGameInfo
