@@ -75,7 +75,7 @@ public class LightController : MonoBehaviour
     public void SetBornType(int type, TLight cfg)
     {
         bornType = type;
-        spriteRenderer.sprite = LightPools.GetSprite(cfg.spriteName);
+        spriteRenderer.sprite = BodyPool.GetSprite(cfg.spriteName);
     }
 
     public void EnterWorld()
