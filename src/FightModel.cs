@@ -1,6 +1,4 @@
 using Com.Net;
-using Com.Proto;
-using Com.Game.Module;
 
 /// <summary>
 /// Holds match state: mode, team scores, end time and whether the player left.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Com.Net;
 using Com.SDK;
-using Com.Game.Module;
 
 /// <summary>
 /// Registers login handlers and drives connect, reconnect and link-failure handling.

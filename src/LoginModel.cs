@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Com.Net;
 using Com.SDK;
-using Com.Game.Data;
 using UnityEngine;
-using Com.Game.Module;
 
 /// <summary>
 /// One server list entry; bgpIp and bgpPort are a second address next to ip and port.

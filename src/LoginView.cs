@@ -240,8 +240,8 @@ public class LoginView : BaseView<LoginView> {
         // data is available.
         if (LoginModel.Instance.userAccountInfo == null && World.connectExData != null)
         {
-            MsgQuery.Send_QueryAccountInfo(World.connectExData.idAccount);
-            MsgQuery.Send_QueryGameInfo(World.connectExData.idAccount);
+            MsgQuery.Send_QueryAccountInfo(World.connectExData.idAccount, null);
+            MsgQuery.Send_QueryGameInfo(World.connectExData.idAccount, null);
         }
 
         if (serverList.Count > selectServerIndex && serverList[selectServerIndex] != null)
@@ -398,7 +398,7 @@ public class LoginView : BaseView<LoginView> {
 
     void ClickBtnHead(GameObject go)
     {
-        UserInfoView.Instance.ShowPlayerInfo(World.connectExData.idAccount); 
+        UserInfoView.Instance.ShowPlayerInfo(World.connectExData.idAccount, null); 
     }
 
     void ClickBtnSwitchUser(GameObject go)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Torbedex.Util;
 
 /// <summary>
 /// One ranking row: rank is 1-based and lastRank is the previous position.

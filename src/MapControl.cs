@@ -1,7 +1,5 @@
 using Com.Net;
-using Com.Net.NetParam;
 using Com.Data;
-using Entity;
 using UnityEngine;
 
 public class MapControl : BaseControl<MapControl>

@@ -1,14 +1,3 @@
-using Com.Game.Protocol;
-using Com.Game.Module;
-using Com.Game.Data;
-using Com.Game.Module.Item;
-using Com.Game.Manager;
-using Com.Game.Config;
-using Com.Game.Module.Bag;
-using Com.Game.Data.Model;
-using Com.Game.EventType;
-using Com.Game.Utils;
-using Com.Game.Module.Tips;
 using UnityEngine;
 
 /// <summary>

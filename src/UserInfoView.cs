@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using Com.Net;
 using UnityEngine;
-using Kernel;
 
 /// <summary>
 /// 用户个人信息界面
@@ -525,7 +524,7 @@ public class UserInfoView : BaseView<UserInfoView>
     {
         // Confirm calls QuitClick, which sends the rename; cancel calls ContinueClick, which puts
         // the shown name back.
-        MessageBoxView.Instance.ShowSureCancel("本月仅允许修改一次用户名，是否确定修改？", ConfirmBtnType.Sure, QuitClick, ConfirmBtnType.Cancel, ContinueClick);
+        ConfirmView.Instance.ShowSureCancel("本月仅允许修改一次用户名，是否确定修改？", ConfirmBtnType.Sure, QuitClick, ConfirmBtnType.Cancel, ContinueClick);
     }
 
 

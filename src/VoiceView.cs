@@ -1,6 +1,6 @@
 using System;
-using Kernel;
 using Com.SDK;
+using Com.Net;
 using UnityEngine;
 
 /// <summary>

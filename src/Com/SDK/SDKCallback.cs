@@ -258,8 +258,8 @@ namespace Com.SDK
         {
             // Account and game info are queried again for the current account after the account
             // centre returns.
-            MsgQuery.Send_QueryAccountInfo(World.connectExData.idAccount);
-            MsgQuery.Send_QueryGameInfo(World.connectExData.idAccount);
+            MsgQuery.Send_QueryAccountInfo(World.connectExData.idAccount, null);
+            MsgQuery.Send_QueryGameInfo(World.connectExData.idAccount, null);
         }
 
         private void ComputeAddVigourTime()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ralrozo;
 using Com.SDK;
 
 namespace Com.SDK {

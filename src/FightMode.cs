@@ -1,0 +1,6 @@
+/// <summary>
+/// 战斗模式
+/// </summary>
+public enum FightMode
+{
+}
