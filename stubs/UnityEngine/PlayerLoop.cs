@@ -517,6 +517,15 @@ namespace UnityEngine
                 sb.Append(" [sprite] ").Append(OneLine(GetMember(c, "spriteName")));
             if ((c = FindByTypeName(go, "UIInput")) != null)
                 sb.Append(" [input] ").Append(OneLine(GetMember(c, "value")));
+            // A widget drawn see-through or resized shows it.
+            if ((c = FindByTypeName(go, "UIWidget")) != null)
+            {
+                float alpha = (float)GetMember(c, "alpha");
+                if (alpha != 1f)
+                    sb.Append(" [alpha] ").Append(alpha.ToString("F2", CultureInfo.InvariantCulture));
+                if (!go.transform.localScale.Equals(Vector3.one))
+                    sb.Append(" [scale] ").Append(Format(go.transform.localScale));
+            }
             Debug.Print(sb.ToString());
             foreach (Transform child in go.transform.m_Children.ToArray())
                 PrintScreenTree(child.m_GameObject, depth + 1);
