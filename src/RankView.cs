@@ -141,6 +141,8 @@ public class RankView : BaseView<RankView>
     //更新自己的排名
     public void UpdateMyRank()
     {
+        // The labels are set before OpenView, so the layout is loaded first.
+        LoadView();
         // The main UI is hidden and the music stopped before the result is shown.
         ViewTree.mainui.SetActive(false);
         SoundManager.PlayMusic(0);

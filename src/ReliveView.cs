@@ -36,6 +36,8 @@ public class ReliveView : BaseView<ReliveView>
 	/// </summary>
 	public void ShowReliveInfo(string content)
 	{
+		// The labels are set before OpenView, so the layout is loaded first.
+		LoadView ();
 		// Removes any earlier countdown so that reopening the dialog restarts it at 5 seconds.
 		TimerHeap.DelTimer (timeCountTimerId);
 		this.lblText.text = TLanguage.GetContent(230602, new object[]{content, content.Length});

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -16,9 +17,8 @@ public sealed class Run : IDisposable
 {
     public readonly Server server;
     readonly string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
-    Process game;
-    readonly StringBuilder output = new StringBuilder();
-    int mark;
+    readonly List<Game> games = new List<Game>();
+    Game game;
 
     public Run(string serverList = null, bool startServer = true)
     {
@@ -57,37 +57,93 @@ public sealed class Run : IDisposable
     }
 
     /// <summary>
-    /// Starts a game; a second call in the same run starts another player on the same server.
+    /// Starts a game, which the methods below then drive; a second call starts another player on
+    /// the same server (keep the first one's Game to drive it).
     /// </summary>
-    public Run Start(string platform = "WindowsEditor", string data = null, Func<string, string> settings = null)
+    public Game Start(string platform = "WindowsEditor", string data = null, Func<string, string> settings = null)
     {
         string app = Path.Combine(dir, "app" + Guid.NewGuid().ToString("N"));
         CopyDir(ExampleDir(), app);
         string cfgFile = Path.Combine(app, "Resources", "Config", "TWorldConfig.json");
         string cfg = File.ReadAllText(cfgFile).Replace("127.0.0.1:18080", "127.0.0.1:" + server.options.httpPort);
         File.WriteAllText(cfgFile, settings == null ? cfg : settings(cfg));
+        game = new Game(app, platform, data ?? DataDir);
+        games.Add(game);
+        return game;
+    }
+
+    public string DataDir { get { return Path.Combine(dir, "data"); } }
+
+    public void Send(string line) { game.Send(line); }
+
+    public string Expect(string text, int seconds = 20) { return game.Expect(text, seconds); }
+
+    public string Screen() { return game.Screen(); }
+
+    public string Output { get { return game.Output; } }
+
+    public int Quit() { return game.Quit(); }
+
+    public void Dispose()
+    {
+        foreach (Game g in games)
+        {
+            g.Kill();
+        }
+        server.Stop();
+        try { Directory.Delete(dir, true); } catch (IOException) { }
+    }
+
+    static string ExampleDir()
+    {
+        string here = AppContext.BaseDirectory;
+        string config = new DirectoryInfo(here.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+        return Path.GetFullPath(Path.Combine(here, "..", "..", "..", "..", "example", "bin", config, "net10.0"));
+    }
+
+    static void CopyDir(string from, string to)
+    {
+        foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+        {
+            Directory.CreateDirectory(d.Replace(from, to));
+        }
+        Directory.CreateDirectory(to);
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            File.Copy(f, f.Replace(from, to));
+        }
+    }
+}
+
+/// <summary>
+/// One game process: console commands in, what it prints out.
+/// </summary>
+public sealed class Game
+{
+    readonly Process process;
+    readonly StringBuilder output = new StringBuilder();
+    int mark;
+
+    public Game(string app, string platform, string data)
+    {
         ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(app, "Example.dll"));
         info.WorkingDirectory = app;
         info.RedirectStandardInput = true;
         info.RedirectStandardOutput = true;
         info.RedirectStandardError = true;
         info.Environment["UNITY_PLATFORM"] = platform;
-        info.Environment["UNITY_DATA"] = data ?? Path.Combine(dir, "data");
-        game = Process.Start(info);
-        game.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-        game.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-        game.BeginOutputReadLine();
-        game.BeginErrorReadLine();
-        mark = 0;
-        return this;
+        info.Environment["UNITY_DATA"] = data;
+        process = Process.Start(info);
+        process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+        process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
     }
-
-    public string DataDir { get { return Path.Combine(dir, "data"); } }
 
     public void Send(string line)
     {
-        game.StandardInput.WriteLine(line);
-        game.StandardInput.Flush();
+        process.StandardInput.WriteLine(line);
+        process.StandardInput.Flush();
     }
 
     /// <summary>
@@ -120,52 +176,37 @@ public sealed class Run : IDisposable
     public string Screen()
     {
         Send("screen");
-        Send("# end of screen");
         Send("message NoSuchObject Nothing");
         return Expect("NoSuchObject");
     }
 
     public string Output { get { lock (output) return output.ToString(); } }
 
+    /// <summary>
+    /// Whether the game ends by itself within the time.
+    /// </summary>
+    public bool Exits(int seconds)
+    {
+        return process.WaitForExit(seconds * 1000);
+    }
+
     public int Quit()
     {
         Send("quit");
-        game.StandardInput.Close();
-        if (!game.WaitForExit(20000))
+        process.StandardInput.Close();
+        if (!process.WaitForExit(20000))
         {
-            game.Kill(true);
+            process.Kill(true);
             throw new Xunit.Sdk.XunitException("game did not quit\n" + Output);
         }
-        return game.ExitCode;
+        return process.ExitCode;
     }
 
-    public void Dispose()
+    public void Kill()
     {
-        if (game != null && !game.HasExited)
+        if (!process.HasExited)
         {
-            game.Kill(true);
-        }
-        server.Stop();
-        try { Directory.Delete(dir, true); } catch (IOException) { }
-    }
-
-    static string ExampleDir()
-    {
-        string here = AppContext.BaseDirectory;
-        string config = new DirectoryInfo(here.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
-        return Path.GetFullPath(Path.Combine(here, "..", "..", "..", "..", "example", "bin", config, "net10.0"));
-    }
-
-    static void CopyDir(string from, string to)
-    {
-        foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-        {
-            Directory.CreateDirectory(d.Replace(from, to));
-        }
-        Directory.CreateDirectory(to);
-        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            File.Copy(f, f.Replace(from, to));
+            process.Kill(true);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for NGUI's tweens (UITweener, TweenScale, TweenAlpha). Nothing animates here: Begin sets the end
-// value at once and returns the tweener.
+// value at once and returns the tweener; a scale tween keeps its end value until its duration is over, as a
+// running tween would end there.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
@@ -23,6 +24,8 @@ public abstract class UITweener : MonoBehaviour
 public class TweenScale : UITweener
 {
     private Vector3 from = Vector3.one;
+    private Vector3 to = Vector3.one;
+    private float endTime;
 
     public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
     {
@@ -30,12 +33,21 @@ public class TweenScale : UITweener
         if (tween == null)
             tween = go.AddComponent<TweenScale>();
         tween.from = go.transform.localScale;
+        tween.to = scale;
+        tween.endTime = Time.time + duration;
         go.transform.localScale = scale;
         return tween;
     }
 
+    void Update()
+    {
+        if (Time.time <= endTime)
+            transform.localScale = to;
+    }
+
     public override void ResetToBeginning()
     {
+        endTime = 0f;
         transform.localScale = from;
     }
 }

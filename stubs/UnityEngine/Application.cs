@@ -218,7 +218,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
 
         // Scaled game time (what WaitForSeconds, Invoke and delayed Destroy count in).
-        internal static float time { get; set; }
+        public static float time { get; internal set; }
 
         public static float realtimeSinceStartup
         {
