@@ -12,6 +12,8 @@ public class FightModel: BaseModel<FightModel> {
 	public bool isLeaveFight { get; set; }
 
 	public void ReqLeaveFight() {
+		isLeaveFight = true;
+		MsgAction.Send_QuitGame ();
 	}
 
 	public void ReqStartFight(string name, int modelId, int type = 1) {

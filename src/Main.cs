@@ -177,6 +177,7 @@ public class Main : MonoBehaviour
     {
         OutLog.Important("game start:load asset finish");
         assetInit = true;
+        SDKManager.isCommonLoadingFinish = true;
         CheckCity();
         LoadServerList();
         CheckLogin();

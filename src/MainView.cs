@@ -291,7 +291,15 @@ public class MainView : BaseView<MainView>
 	// 更新电量
 	public void UpdateBattery()
 	{
-		
+		if (!this.isInited) {
+			return;
+		}
+		// 每格20%
+		imgBattery1.SetActive(SDKManager.batteryPercent > 0);
+		imgBattery2.SetActive(SDKManager.batteryPercent > 20);
+		imgBattery3.SetActive(SDKManager.batteryPercent > 40);
+		imgBattery4.SetActive(SDKManager.batteryPercent > 60);
+		imgBattery5.SetActive(SDKManager.batteryPercent > 80);
 	}
 
 	// 更新延迟
