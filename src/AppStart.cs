@@ -32,6 +32,7 @@ public class AppStart : MonoBehaviour
     {
         TWorldConfig cfg = TData.LoadSettings();
         RunMode = cfg.runMode;
+        ServerType = cfg.serverType;
         AssetbundleUpdateOk = true;
     }
 }

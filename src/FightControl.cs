@@ -28,5 +28,6 @@ public class FightControl: BaseControl<FightControl> {
 		// way over either transport.
 		NetManager.Instance.AddCmdUDP(11, MsgSocket.Get_MsgSocket_UDP);
 		NetManager.Instance.AddCmdUDP(1302, MsgMoveEx.Get_MsgMoveEx);
+		NetManager.Instance.AddCmdUDP(MsgIDs.MSG_ECHO, MsgEcho.Get_MsgEcho_UDP);
 	}
 }

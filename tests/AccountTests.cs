@@ -41,6 +41,7 @@ public class AccountTests
         {
             run.Start();
             run.Expect("NetLinkFail");
+            run.Send("wait 0.5");
             Assert.Contains("无法连接到服务器", run.Screen());
         }
     }

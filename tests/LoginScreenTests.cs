@@ -31,6 +31,7 @@ public class LoginScreenTests
         using (Run run = new Run(startServer: false))
         {
             run.Start();
+            run.Expect("HttpGetUrl  err: ");
             Assert.Contains("获取服务器列表失败", run.Screen());
         }
         using (Run run = new Run("{\"code\":0,\"error\":\"closed\"}"))

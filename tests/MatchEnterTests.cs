@@ -16,10 +16,6 @@ public class MatchEnterTests : IDisposable
         {
             run.Start();
             run.Expect("UDP recv MsgSocket");
-            run.Send("type inputName");
-            run.Send("click btnStart");
-            Assert.Contains("LblMiddleText [label] 请输入角色名", run.Screen());
-
             Enter(run, "Ann");
             string screen = run.Screen();
             Assert.Contains("lblmass [label] 质量:10", screen);

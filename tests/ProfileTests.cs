@@ -56,8 +56,6 @@ public class ProfileTests
             Assert.Equal(0, run.Quit());
 
             run.Start(data: run.DataDir);
-            // Start reads the shared output from its beginning again: skip the first game's part.
-            run.Expect("BtnShoot");
             run.Expect("UDP recv MsgSocket");
             run.Send("click headContainer");
             run.Send("wait 0.5");

@@ -122,8 +122,21 @@ namespace GameServer
 
         public IEnumerable<Account> All { get { return byId.Values; } }
 
+        private Account GetGuest(string password)
+        {
+            foreach (Account a in byId.Values)
+            {
+                if (a.name.StartsWith(Guest) && a.password == password)
+                {
+                    return a;
+                }
+            }
+            return null;
+        }
+
         /// <summary>Logs in: a new name is created with its password; a known name needs its password. "guest" (what a
-        /// fresh client sends) always makes a new account named "guest" + its id, which the client saves from szAccount.
+        /// fresh client sends) makes a new account named "guest" + its id, which the client saves from szAccount, unless
+        /// a guest account already has that password (the same client logging in again before it reloads the name).
         /// Returns null and the reason when refused; on success the account carries a fresh token.</summary>
         public Account Login(string name, string password, out string reason)
         {
@@ -133,7 +146,7 @@ namespace GameServer
                 reason = "帐号为空";
                 return null;
             }
-            Account a = name == Guest ? null : GetByName(name);
+            Account a = name == Guest ? GetGuest(password) : GetByName(name);
             if (a == null)
             {
                 uint id = nextId++;

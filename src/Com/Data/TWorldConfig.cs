@@ -41,6 +41,10 @@ namespace Com.Data
         /// 1 调试模式
         /// </summary>
         public int isDebug;
+        /// <summary>
+        /// 服务器类型 (AppStart.ServerType); 1 时进入比赛不自动打开调试面板, 聊天输入 #open_debug 打开
+        /// </summary>
+        public int serverType;
         public string serverListUrl;
         public string ipCityUrl;
     }

@@ -150,13 +150,14 @@ namespace Com.Net
         }
 
         /// <summary>
-        /// Main 每 2 秒调用: 与游戏服连上后才发心跳
+        /// Main 每 2 秒调用: 与游戏服连上后才发心跳, 同时发 UDP 回显测延迟 (MainView 显示)
         /// </summary>
         public void SendHeartbeat()
         {
             if (World.AccountLoginState == 2 && World.socket != null && World.socket.IsConnected())
             {
                 Singleton<LoginModel>.Instance.SendHeartbeat();
+                MsgEcho.Send_MsgEcho_UDP();
             }
         }
     }

@@ -408,8 +408,9 @@ namespace Com.Net
                     Interlocked.Increment(ref msgReceErrorCountUDP);
                     continue;
                 }
-                catch (ObjectDisposedException)
+                catch (Exception)
                 {
+                    // 通道已关闭: ObjectDisposedException, 或 Close 与 Receive 同时发生时 UdpClient 里的 NullReferenceException
                     return;
                 }
                 if (d.Length < HEAD_SIZE || (d[0] | (d[1] << 8)) != d.Length)
