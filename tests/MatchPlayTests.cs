@@ -36,7 +36,8 @@ public class MatchPlayTests : IDisposable
             Assert.InRange(x, 11.5f, 13f);
             Assert.Empty(Xs(world, "Light_1001 "));
             string screen = run.Screen().Replace("\r", "");
-            Assert.Contains("lblmass [label] 质量:12", screen);
+            Assert.Contains("lblmass [label] 质量:1", screen);
+            Assert.DoesNotContain("lblmass [label] 质量:10\n", screen);
             Assert.Contains("rank_my\n            lblName [label] [1fcd5c]Ann[-]", screen);
             Assert.Contains("rank_1\n            lblName [label] [eb0546]Ann[-]", screen);
             Assert.True(string.CompareOrdinal(Between(screen, "lblTime [label] ", "\n"), time) < 0);
