@@ -119,8 +119,6 @@ public class VoiceSdkTests
     {
         TData<TCheatTool>.Load();
         GameObject ui = new GameObject("VoiceSdkTestsUI");
-        GameObject viewTree = ViewTree.go;
-        ui.AddComponent<ViewTree>();
         string account = LoginModel.Instance.platformAccount;
         LoginModel.Instance.platformAccount = "VoiceSdkTests";
         string key = "OpenCheakCount=VoiceSdkTests";
@@ -144,7 +142,6 @@ public class VoiceSdkTests
             PlayerPrefs.SetString(key, count);
             LoginModel.Instance.platformAccount = account;
             PhoneUtil.processInfo = string.Empty;
-            ViewTree.go = viewTree;
             SDKCallback.Instance = before;
             Object.Destroy(ui);
         }
