@@ -14,7 +14,7 @@ public class DeathEndTests : IDisposable
         {
             run.Start();
             run.Expect("UDP recv MsgSocket");
-            Enter(run);
+            run.Enter("Ann");
             Server(run, "kill Ann Bob");
             string screen = run.Screen().Replace("\r", "");
             Assert.Contains("LblText [label] 你被Bob吃掉了", screen);
@@ -37,7 +37,7 @@ public class DeathEndTests : IDisposable
             Assert.Contains("LoginView", screen);
             Assert.DoesNotContain("MainView", screen);
 
-            Enter(run);
+            run.Enter("Ann");
             Server(run, "notice hello");
             Assert.Contains("LblMiddleText [label] hello", run.Screen());
             Server(run, "end");
@@ -56,12 +56,6 @@ public class DeathEndTests : IDisposable
         }
     }
 
-    static void Enter(Run run)
-    {
-        run.Send("type inputName Ann");
-        run.Send("click btnStart");
-        run.Send("wait 2");
-    }
 
     // Runs a server console command once the game has read every command sent so far.
     static void Server(Run run, string command)

@@ -84,6 +84,31 @@ public sealed class Run : IDisposable
 
     public int Quit() { return game.Quit(); }
 
+    /// <summary>
+    /// Enters a match from the login screen under that name.
+    /// </summary>
+    public void Enter(string name)
+    {
+        Send("type inputName " + name);
+        Send("click btnStart");
+        Send("wait 2");
+    }
+
+    /// <summary>
+    /// Sends `world` and returns what it printed.
+    /// </summary>
+    public string World()
+    {
+        Send("world");
+        return Expect("[world] end");
+    }
+
+    public static string Between(string text, string from, string to)
+    {
+        int at = text.IndexOf(from) + from.Length;
+        return text.Substring(at, text.IndexOf(to, at) - at);
+    }
+
     public void Dispose()
     {
         foreach (Game g in games)

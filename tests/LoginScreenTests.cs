@@ -14,7 +14,7 @@ public class LoginScreenTests
             Assert.Contains("btnServer2\n        label [label] 二区", screen.Replace("\r", ""));
             Assert.Contains("btnServerList", screen);
             Assert.Contains("btnDefaultServer\n        label [label] 一区", screen.Replace("\r", ""));
-            string name = Between(screen, "inputName [input] ", "\n");
+            string name = Run.Between(screen, "inputName [input] ", "\n");
             Assert.NotEmpty(name.Trim());
 
             run.Send("click btnRefresh");
@@ -69,9 +69,4 @@ public class LoginScreenTests
         }
     }
 
-    static string Between(string text, string from, string to)
-    {
-        int at = text.IndexOf(from) + from.Length;
-        return text.Substring(at, text.IndexOf(to, at) - at);
-    }
 }

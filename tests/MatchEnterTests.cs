@@ -16,11 +16,11 @@ public class MatchEnterTests : IDisposable
         {
             run.Start();
             run.Expect("UDP recv MsgSocket");
-            Enter(run, "Ann");
+            run.Enter("Ann");
             string screen = run.Screen();
             Assert.Contains("lblmass [label] 质量:10", screen);
             Assert.DoesNotContain("LoadingView", screen);
-            string world = PrintWorld(run);
+            string world = run.World();
             Assert.Contains("Myself_1000001 pos (10.00, 20.00", world);
             Assert.Contains("name pos (10.00, 20.51, 0.00) scale (0.10, 0.10, 0.10) [text] Ann", world);
             Assert.Contains("Light_1001 pos (11.50, 20.00", world);
@@ -30,26 +30,15 @@ public class MatchEnterTests : IDisposable
             // A second player, on its own account, sees Ann's ball as another player's.
             run.Start(data: Path.Combine(run.DataDir, "second"));
             run.Expect("UDP recv MsgSocket");
-            Enter(run, "Bob");
-            world = PrintWorld(run);
+            run.Enter("Bob");
+            world = run.World();
             Assert.Contains("Snake_1000001 pos (10.00, 20.00", world);
             Assert.Contains("Myself_1000002 pos (10.00, 24.00", world);
             Assert.Contains("[text] Ann", world);
         }
     }
 
-    static void Enter(Run run, string name)
-    {
-        run.Send("type inputName " + name);
-        run.Send("click btnStart");
-        run.Send("wait 2");
-    }
 
-    static string PrintWorld(Run run)
-    {
-        run.Send("world");
-        return run.Expect("[world] end");
-    }
 
     // In-process: a fresh SceneManager, own id 7, the entity roots under one object.
     readonly GameObject root = new GameObject("MatchEnterTests");
@@ -78,7 +67,7 @@ public class MatchEnterTests : IDisposable
         UnityEngine.Object.Destroy(root);
     }
 
-    static void NewScene()
+    internal static void NewScene()
     {
         typeof(SceneManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         EntityLight.lightCollector.Clear();

@@ -23,15 +23,13 @@ public class MatchPlayTests : IDisposable
         {
             run.Start();
             run.Expect("UDP recv MsgSocket");
-            run.Send("type inputName Ann");
-            run.Send("click btnStart");
-            run.Send("wait 2");
-            string time = Between(run.Screen(), "lblTime [label] ", "\n");
+            run.Enter("Ann");
+            string time = Run.Between(run.Screen(), "lblTime [label] ", "\n");
             run.Send("drag Joystick 50 0");
             run.Send("wait 1");
             run.Send("release Joystick");
             run.Send("wait 0.5");
-            string world = PrintWorld(run);
+            string world = run.World();
             float x = Xs(world, "Myself_1000001 ").Single();
             Assert.InRange(x, 11.5f, 13f);
             Assert.Empty(Xs(world, "Light_1001 "));
@@ -40,43 +38,33 @@ public class MatchPlayTests : IDisposable
             Assert.DoesNotContain("lblmass [label] 质量:10\n", screen);
             Assert.Contains("rank_my\n            lblName [label] [1fcd5c]Ann[-]", screen);
             Assert.Contains("rank_1\n            lblName [label] [eb0546]Ann[-]", screen);
-            Assert.True(string.CompareOrdinal(Between(screen, "lblTime [label] ", "\n"), time) < 0);
+            Assert.True(string.CompareOrdinal(Run.Between(screen, "lblTime [label] ", "\n"), time) < 0);
             run.Send("wait 0.5");
-            Assert.Equal(x, Xs(PrintWorld(run), "Myself_1000001 ").Single());
+            Assert.Equal(x, Xs(run.World(), "Myself_1000001 ").Single());
 
             run.Send("click BtnShoot");
             run.Send("wait 0.5");
-            Assert.Single(Xs(PrintWorld(run), "Myself_1000002 "));
+            Assert.Single(Xs(run.World(), "Myself_1000002 "));
             run.Send("press BtnSpore");
             run.Send("wait 1");
             run.Send("release BtnSpore");
             run.Send("wait 1");
-            world = PrintWorld(run);
+            world = run.World();
             List<float> spores = Xs(world, "Spore_");
             Assert.NotEmpty(spores);
             Assert.True(spores.Min() > 14f, world);
             run.Send("wait 0.5");
-            Assert.Equal(spores, Xs(PrintWorld(run), "Spore_"));
+            Assert.Equal(spores, Xs(run.World(), "Spore_"));
         }
     }
 
-    static string PrintWorld(Run run)
-    {
-        run.Send("world");
-        return run.Expect("[world] end");
-    }
 
     static List<float> Xs(string world, string name)
     {
         return world.Split('\n').Where(l => l.TrimStart().StartsWith(name))
-            .Select(l => float.Parse(Between(l, "pos (", ","), System.Globalization.CultureInfo.InvariantCulture)).ToList();
+            .Select(l => float.Parse(Run.Between(l, "pos (", ","), System.Globalization.CultureInfo.InvariantCulture)).ToList();
     }
 
-    static string Between(string text, string from, string to)
-    {
-        int at = text.IndexOf(from) + from.Length;
-        return text.Substring(at, text.IndexOf(to, at) - at);
-    }
 
     // In-process: a fresh SceneManager, own id 7.
     readonly GameObject root = new GameObject("MatchPlayTests");
@@ -93,19 +81,13 @@ public class MatchPlayTests : IDisposable
         World.myself = root.AddComponent<MySelf>();
         World.myself.id = 7;
         World.bodyClone = World.bodyFree = root.transform;
-        NewScene();
+        MatchEnterTests.NewScene();
     }
 
-    static void NewScene()
-    {
-        typeof(SceneManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        EntityLight.lightCollector.Clear();
-        EntityLight.sporeCollector.Clear();
-    }
 
     public void Dispose()
     {
-        NewScene();
+        MatchEnterTests.NewScene();
         World.myself = oldMyself;
         World.bodyClone = oldClone;
         World.bodyFree = oldFree;

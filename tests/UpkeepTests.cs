@@ -25,13 +25,13 @@ public class UpkeepTests
             run.Send("type InputChat #open_debug");
             run.Send("click BtnChat");
             string screen = run.Screen();
-            Assert.True(int.Parse(Between(screen, "lblDelay [label] [85E75E]", "ms")) > 0, screen);
-            string fps = Between(screen, "LblFps [label] ", "\n");
+            Assert.True(int.Parse(Run.Between(screen, "lblDelay [label] [85E75E]", "ms")) > 0, screen);
+            string fps = Run.Between(screen, "LblFps [label] ", "\n");
             foreach (string line in new[] { "帧数：", "光点：", "孢子：", "角色：1", "ping：", "报错：0" })
             {
                 Assert.Contains(line, fps);
             }
-            Assert.True(int.Parse(Between(fps, "avg ", " ms")) > 0, fps);
+            Assert.True(int.Parse(Run.Between(fps, "avg ", " ms")) > 0, fps);
 
             run.server.Command("stop");
             run.server.Command("drop");
@@ -182,9 +182,4 @@ public class UpkeepTests
         Assert.True(screen.Contains(text), "not on screen: " + text + "\n" + screen);
     }
 
-    static string Between(string text, string from, string to)
-    {
-        int at = text.IndexOf(from) + from.Length;
-        return text.Substring(at, text.IndexOf(to, at) - at);
-    }
 }

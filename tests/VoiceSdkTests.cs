@@ -21,9 +21,7 @@ public class VoiceSdkTests
             run.Expect("UDP recv MsgSocket");
             Assert.Contains("lblAccount [label] a\n", run.Screen().Replace("\r", ""));
 
-            run.Send("type inputName Ann");
-            run.Send("click btnStart");
-            run.Send("wait 2");
+            run.Enter("Ann");
             run.Send("message Main YVSDkInitSuccess x");
             run.Send("wait 0.1");
             Assert.Contains("BtnVoice", run.Screen());
