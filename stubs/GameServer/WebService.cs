@@ -1,17 +1,18 @@
 // Stand-in game server (not the real one): the web service the client asks for its server list (GET /serverlist: the
-// list file as it is) and for the city look-up (GET /city: a JSON object in a script wrapper, as Main.CheckCity strips).
+// list file as it is) and for the city look-up (GET /city: the asking address's place from cities.json beside the
+// server, longest prefix first, as a JSON object in a script wrapper, as Main.CheckCity strips).
 using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using LitJson;
 
 namespace GameServer
 {
     public class WebService
     {
-        public const string City = "var remote_ip_info = {\"ret\":1,\"country\":\"中国\",\"province\":\"广东\"};";
 
         private readonly Server server;
         private readonly TcpListener listener;
@@ -77,7 +78,7 @@ namespace GameServer
                     }
                     else if (path == "/city")
                     {
-                        text = City;
+                        text = City(((IPEndPoint)c.Client.RemoteEndPoint).Address.ToString());
                         type = "text/javascript; charset=utf-8";
                     }
                     else
@@ -97,6 +98,39 @@ namespace GameServer
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>The place of an address: the row of cities.json (read on each request) with the longest matching
+        /// prefix; ret -1 and empty fields when no row matches or the table can't be read.</summary>
+        private static string City(string address)
+        {
+            string country = "", province = "";
+            int ret = -1, best = -1;
+            try
+            {
+                JsonData rows = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cities.json")));
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    string prefix = (string)rows[i]["prefix"];
+                    if (address.StartsWith(prefix, StringComparison.Ordinal) && prefix.Length > best)
+                    {
+                        best = prefix.Length;
+                        ret = 1;
+                        country = (string)rows[i]["country"];
+                        province = (string)rows[i]["province"];
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                ret = -1;
+                country = province = "";
+            }
+            JsonData place = new JsonData();
+            place["ret"] = ret;
+            place["country"] = country;
+            place["province"] = province;
+            return "var remote_ip_info = " + place.ToJson() + ";";
         }
 
         /// <summary>The request's head, up to the empty line.</summary>
