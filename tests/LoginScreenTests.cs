@@ -11,7 +11,7 @@ public class LoginScreenTests
             run.Start();
             run.Expect("UDP recv MsgSocket");
             string screen = run.Screen();
-            Assert.Contains("btnServer2\n        label [label] 二区", screen.Replace("\r", ""));
+            Assert.DoesNotContain(" ServerList\n", screen.Replace("\r", ""));
             Assert.Contains("btnServerList", screen);
             Assert.Contains("btnDefaultServer\n        label [label] 一区", screen.Replace("\r", ""));
             string name = Run.Between(screen, "inputName [input] ", "\n");
@@ -19,8 +19,12 @@ public class LoginScreenTests
 
             run.Send("click btnRefresh");
             Assert.DoesNotContain("inputName [input] " + name + "\n", run.Screen());
+            run.Send("click btnDefaultServer");
+            Assert.Contains(" ServerList\n      btnServer1\n        label [label] 一区\n      btnServer2\n        label [label] 二区", run.Screen().Replace("\r", ""));
             run.Send("click btnServer2");
-            Assert.Contains("btnDefaultServer\n        label [label] 二区", run.Screen().Replace("\r", ""));
+            screen = run.Screen().Replace("\r", "");
+            Assert.Contains("btnDefaultServer\n        label [label] 二区", screen);
+            Assert.DoesNotContain(" ServerList\n", screen);
             Assert.Equal(0, run.Quit());
         }
     }
