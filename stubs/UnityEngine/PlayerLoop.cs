@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop, and the console that stands in for the screen, touch and the native
-// side. Run() runs frames at Application.targetFrameRate in real time and between frames the commands read
+// side. Run() runs frames at Application.targetFrameRate in real time and between two frames one command read
 // from standard input (click, press, release, drag, type, select, unselect, key, message, wait, screen,
 // world, quit); Frame() runs one frame and Execute(line) one command (for tests). Also Instantiate's copy.
 using System;
@@ -59,7 +59,8 @@ namespace UnityEngine
                     break;
                 ranCommand = false;
                 string line;
-                while (!s_Quit && Time.realtimeSinceStartup >= s_WaitUntil && s_Lines.TryDequeue(out line))
+                // One command a frame, as a player's taps come between frames.
+                if (!s_Quit && Time.realtimeSinceStartup >= s_WaitUntil && s_Lines.TryDequeue(out line))
                 {
                     Execute(line);
                     ranCommand = true;
