@@ -13,7 +13,6 @@ namespace GameServer
 {
     public class WebService
     {
-
         private readonly Server server;
         private readonly TcpListener listener;
 
@@ -105,7 +104,7 @@ namespace GameServer
         private static string City(string address)
         {
             string country = "", province = "";
-            int ret = -1, best = -1;
+            int best = -1;
             try
             {
                 JsonData rows = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cities.json")));
@@ -115,7 +114,6 @@ namespace GameServer
                     if (address.StartsWith(prefix, StringComparison.Ordinal) && prefix.Length > best)
                     {
                         best = prefix.Length;
-                        ret = 1;
                         country = (string)rows[i]["country"];
                         province = (string)rows[i]["province"];
                     }
@@ -123,11 +121,11 @@ namespace GameServer
             }
             catch (Exception)
             {
-                ret = -1;
+                best = -1;
                 country = province = "";
             }
             JsonData place = new JsonData();
-            place["ret"] = ret;
+            place["ret"] = best >= 0 ? 1 : -1;
             place["country"] = country;
             place["province"] = province;
             return "var remote_ip_info = " + place.ToJson() + ";";
