@@ -18,6 +18,15 @@ public static class EventDispatcher
         Add(eventType, handler);
     }
 
+    public static void RemoveEventListener(string eventType, Action handler)
+    {
+        List<Delegate> list;
+        if (listeners.TryGetValue(eventType, out list))
+        {
+            list.Remove(handler);
+        }
+    }
+
     public static void TriggerEvent(string eventType)
     {
         foreach (Delegate d in Get(eventType))

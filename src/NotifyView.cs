@@ -118,6 +118,7 @@ public class NotifyView : BaseView<NotifyView>
         if (tweenAlpha != null)
         {
             tweenAlpha.ResetToBeginning();
+            tweenAlpha.enabled = false;
         }
         // The panel alpha is forced back to 1 because the hide tween may have left it faded out.
         goFlowPanel.alpha = 1;

@@ -638,8 +638,13 @@ public class UserInfoView : BaseView<UserInfoView>
 
     private void ChangeAge()
     {
-        // int.Parse throws on empty or non-numeric text; values over 250 are clamped down to 250.
-        int age = int.Parse(lblOldAge.text);
+        // Empty, non-numeric or negative text changes nothing; values over 250 are clamped down to 250.
+        int age;
+        if (!int.TryParse(lblOldAge.text, out age) || age < 0)
+        {
+            NotifyView.Instance.ShowMiddleAutoClose("未进行任何修改", 2f);
+            return;
+        }
         if (age > 250)
         {
             age = 250;

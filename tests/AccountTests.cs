@@ -84,6 +84,26 @@ public class AccountTests
         Assert.Equal(new[] { "500:7", "501:8" }, got);
     }
 
+    [Fact]
+    public void WritesKeepTheWireLayout()
+    {
+        Assert.Equal(new byte[] { 0xFE, 0xFF, 0xFF }, NetUtils.Number2Bytes(-2, 3));
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        World.socket = new NetSocket();
+        World.socket.StartConnect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+            for (int i = 0; i < 50 && !World.socket.IsConnected(); i++) Thread.Sleep(20);
+            MsgAccountInfo.Send_AccountInfo(1, 2, 30, "hi");
+            byte[] head = new byte[2];
+            peer.GetStream().Read(head, 0, 2);
+            Assert.Equal(4 + 20 + 4 * 64 + 255, BitConverter.ToUInt16(head, 0));
+        }
+        World.socket.Close();
+        listener.Stop();
+    }
+
     static byte[] Bytes(NetData data)
     {
         return data.GetMemoryStream().ToArray();

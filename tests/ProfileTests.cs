@@ -141,6 +141,13 @@ public class ProfileTests
         age.value = "20";
         view.Update();
         Assert.Equal("250岁", Text("lblAge"));
+
+        age.isSelected = true;
+        view.Update();
+        age.value = "";
+        age.isSelected = false;
+        view.Update();
+        Assert.Equal("250岁", Text("lblAge"));
     }
 
     [Fact]

@@ -58,8 +58,12 @@ namespace Com.Core
 			}
 			else {
 				if (AppStart.UseAssetbundle) {
-                    // Add throws if the same effect is requested again before its bundle finishes
-                    // loading.
+                    // A request for an effect whose bundle is still loading joins the waiting
+                    // callback instead of loading it again.
+                    if (callBackPool.ContainsKey(effect)) {
+                        callBackPool[effect] += callback;
+                        return;
+                    }
                     callBackPool.Add(effect, callback);
 					AssetManager.Instance.LoadAndCacheSharedAsset(name, LoadEffectFinish);
 				}

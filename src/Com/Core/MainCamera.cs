@@ -42,6 +42,11 @@ namespace Com.Core
                 EventOpenFullUI();
             }
 		}
+        void OnDestroy()
+        {
+            EventDispatcher.RemoveEventListener(UIEvent.OpenFullUI, EventOpenFullUI);
+            EventDispatcher.RemoveEventListener(UIEvent.CloseFullUI, EventCloseFullUI);
+        }
         private void EventOpenFullUI()
         {
             gameObject.SetActive(false);

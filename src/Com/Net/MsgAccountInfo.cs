@@ -72,9 +72,9 @@ namespace Com.Net
             NetUtils.WriteString(message, strSign, 64);
             NetUtils.WriteString(message, string.Empty, 64);
             NetUtils.WriteString(message, string.Empty, 64);
-            // Four empty 64-byte slots follow the sign; the reply layout ends with a 255-byte
+            // Two empty 64-byte slots follow the sign; the reply layout ends with a 255-byte
             // avatar URL slot.
-            NetUtils.WriteString(message, string.Empty, 64);
+            NetUtils.WriteString(message, string.Empty, 255);
             NetUtils.Send(message, 1114);
         }
     }

@@ -80,12 +80,12 @@ namespace Com.Net
             byte[] tempDataValue = new byte[len];
             for (short tempBit = 0; tempBit < len; tempBit++)
             {
-                // For a negative src the C# remainder is negative, and the mask below then keeps
-                // only its low 8 bits. Past the first byte this is not the two's complement form,
-                // e.g. -1 with len 2 gives {FF, 00}.
+                // For a negative src the remainder is negative, and the mask below keeps its low 8
+                // bits, which are those of src. The arithmetic shift keeps the sign, so the upper
+                // bytes take the two's complement fill, e.g. -1 with len 2 gives {FF, FF}.
                 int tempValue = src % 256;                                  // 取低8位
                 tempDataValue[tempBit] = (byte)(tempValue & 0xff);           // 取字节
-                src /= 256;
+                src >>= 8;
             }
             return tempDataValue;
         }
