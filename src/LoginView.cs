@@ -398,6 +398,10 @@ public class LoginView : BaseView<LoginView> {
 
     void ClickBtnHead(GameObject go)
     {
+        if (World.connectExData == null)
+        {
+            return;
+        }
         UserInfoView.Instance.ShowPlayerInfo(World.connectExData.idAccount, null); 
     }
 

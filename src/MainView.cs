@@ -590,8 +590,8 @@ public class MainView : BaseView<MainView>
 			goDebug.SetActive (!goDebug.activeInHierarchy);
 		} else if (text.StartsWith ("#robot")) {
 			byte botAmount = 10;
-			if (args.Length > 1) {
-				botAmount = byte.Parse (args [1]);
+			if (args.Length > 1 && !byte.TryParse (args [1], out botAmount)) {
+				botAmount = 10;
 			}
 		}
 	}

@@ -49,7 +49,7 @@ public class PlayerHead
 		lblName.fontSize = fontSize;
 
         // This only affects the debug suffix that follows.
-        nameFontSize = 20;
+        nameFontSize = fontSize;
 
         if (World.isDebug)
         {

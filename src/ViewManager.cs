@@ -216,8 +216,8 @@ public static class ViewManager {
                 if (openViewCount - newOpenCount > 0) {
                     i -= openViewCount - newOpenCount;
 
-                    if (i < 0) {
-                        i = 0;
+                    if (i < -1) {
+                        i = -1;
                     }
                 }
             }

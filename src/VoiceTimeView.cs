@@ -120,7 +120,7 @@ public class VoiceTimeView : BaseView<VoiceTimeView>
         // Shows the count before it is decremented: with 5 all lights are on, and each tick turns
         // one light off and its back plate on.
         lblTime.text = string.Format("你正在说话({0})", leftTime);
-        backGo.SetActive(leftTime < 0);
+        backGo.SetActive(leftTime <= 0);
         backGo1.SetActive(leftTime <= 1);
         backGo2.SetActive(leftTime <= 2);
         backGo3.SetActive(leftTime <= 3);

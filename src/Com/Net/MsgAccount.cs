@@ -59,6 +59,7 @@ namespace Com.Net
             byte[] randomBytes = new byte[nResultLenth];
             RandomNumberGenerator rng = RandomNumberGenerator.Create();
             rng.GetBytes(randomBytes);
+            rng.Dispose();
             for (int i = 0; i < nResultLenth; i++)
             {
                 // The modulo over 62 characters gives the first 8 characters (256 - 248) a
